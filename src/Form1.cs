@@ -116,19 +116,19 @@ namespace CheckPATLogs1
             loops.Sort((a, b) => a.Stamp.CompareTo(b.Stamp));
 
             // Loop vehicle counts indexed by lane (0 to 3) and hour of day (0 to 23).
-            int[,] hhh = new int[4, 24];
+            int[,] loopCounts = new int[4, 24];
 
 
             loops.ForEach((l) =>
             {
-                hhh[l.Lane, l.Tag.Hour]++;
+                loopCounts[l.Lane, l.Tag.Hour]++;
                 if (l.Lane == 0) System.Diagnostics.Debug.WriteLine(String.Format("{0}", l.Tag));
             });
 
             for (int i = 0; i < 24; i++)
             {
                 // Lane 2 is counted but not printed.
-                System.Diagnostics.Debug.WriteLine(String.Format("{0}\t{1}\t{2}\t{3}", i, hhh[0, i], hhh[1, i], hhh[3, i]));
+                System.Diagnostics.Debug.WriteLine(String.Format("{0}\t{1}\t{2}\t{3}", i, loopCounts[0, i], loopCounts[1, i], loopCounts[3, i]));
             }
 
 
