@@ -30,10 +30,10 @@ namespace CheckPATLogs1
             }
 
             public bool IsLinked { get; set; } = false;
-            public long Header { get; set; } = 0;
+            public long Headway { get; set; } = 0;
 
             /// <summary>
-            /// Header is ms to the next read in the same lane and Gap is ms since the previous one.
+            /// Headway is ms to the next read in the same lane and Gap is ms since the previous one.
             /// Both stay 0 at the ends of a lane list.
             /// </summary>
             public long Gap { get; set; } = 0;
@@ -51,7 +51,7 @@ namespace CheckPATLogs1
                 return string.Format("{0}\t{1}\t{2}\t{3}\t{4}", Lane, Tag.ToString("yyyy-MM-dd HH:mm:ss.fff"), Stamp, Kind, Speed);
             }
 
-            public long Header { get; set; } = 0;
+            public long Headway { get; set; } = 0;
             public long Gap { get; set; } = 0;
 
             public long Speed { get; set; } = 0;
@@ -138,9 +138,9 @@ namespace CheckPATLogs1
 
             for (int i = 0; i < cam1.Count; i++)
             {
-                // Example: stamps 1000, 1800 and 3000 give Header 800, 1200, 0 and Gap 0, 800,
+                // Example: stamps 1000, 1800 and 3000 give Headway 800, 1200, 0 and Gap 0, 800,
                 // 1200. So 0 can also mean an end of the list, not only zero spacing.
-                cam1[i].Header = (i < cam1.Count - 1) ? (cam1[i + 1].Stamp - cam1[i].Stamp) : 0;
+                cam1[i].Headway = (i < cam1.Count - 1) ? (cam1[i + 1].Stamp - cam1[i].Stamp) : 0;
                 cam1[i].Gap = (i > 0) ? (cam1[i].Stamp - cam1[i - 1].Stamp) : 0;
             }
 
@@ -148,7 +148,7 @@ namespace CheckPATLogs1
 
             for (int i = 0; i < cam3.Count; i++)
             {
-                cam3[i].Header = (i < cam3.Count - 1) ? (cam3[i + 1].Stamp - cam3[i].Stamp) : 0;
+                cam3[i].Headway = (i < cam3.Count - 1) ? (cam3[i + 1].Stamp - cam3[i].Stamp) : 0;
                 cam3[i].Gap = (i > 0) ? (cam3[i].Stamp - cam3[i - 1].Stamp) : 0;
             }
 
@@ -156,7 +156,7 @@ namespace CheckPATLogs1
 
             for (int i = 0; i < loop1.Count; i++)
             {
-                loop1[i].Header = (i < loop1.Count - 1) ? (loop1[i + 1].Stamp - loop1[i].Stamp) : 0;
+                loop1[i].Headway = (i < loop1.Count - 1) ? (loop1[i + 1].Stamp - loop1[i].Stamp) : 0;
                 loop1[i].Gap = (i > 0) ? (loop1[i].Stamp - loop1[i - 1].Stamp) : 0;
             }
 
@@ -164,7 +164,7 @@ namespace CheckPATLogs1
 
             for (int i = 0; i < loop3.Count; i++)
             {
-                loop3[i].Header = (i < loop3.Count - 1) ? (loop3[i + 1].Stamp - loop3[i].Stamp) : 0;
+                loop3[i].Headway = (i < loop3.Count - 1) ? (loop3[i + 1].Stamp - loop3[i].Stamp) : 0;
                 loop3[i].Gap = (i > 0) ? (loop3[i].Stamp - loop3[i - 1].Stamp) : 0;
             }
 
