@@ -13,20 +13,20 @@ namespace CheckPATLogs1
         }
 
         /// <summary>
-        /// One camera plate read. Stamp is Unix milliseconds, and Tag is that instant in the
+        /// One camera plate read. Stamp is Unix milliseconds, and Time is that instant in the
         /// machine's local time, so hours follow the local time zone.
         /// </summary>
         public class Cam
         {
             public int Lane { get; set; }
-            public DateTime Tag { get; set; }
+            public DateTime Time { get; set; }
             public long Stamp { get; set; }
             public String Plate { get; set; }
             public String Kind { get; set; }
 
             public override string ToString()
             {
-                return string.Format("{0}\t{1}\t{2}\t{3}\t{4}", Lane, Tag.ToString("yyyy-MM-dd HH:mm:ss.fff"), Stamp, Plate, Kind);
+                return string.Format("{0}\t{1}\t{2}\t{3}\t{4}", Lane, Time.ToString("yyyy-MM-dd HH:mm:ss.fff"), Stamp, Plate, Kind);
             }
 
             public bool IsLinked { get; set; } = false;
@@ -42,13 +42,13 @@ namespace CheckPATLogs1
         public class Loop
         {
             public int Lane { get; set; }
-            public DateTime Tag { get; set; }
+            public DateTime Time { get; set; }
             public long Stamp { get; set; }
             public String Kind { get; set; }
 
             public override string ToString()
             {
-                return string.Format("{0}\t{1}\t{2}\t{3}\t{4}", Lane, Tag.ToString("yyyy-MM-dd HH:mm:ss.fff"), Stamp, Kind, Speed);
+                return string.Format("{0}\t{1}\t{2}\t{3}\t{4}", Lane, Time.ToString("yyyy-MM-dd HH:mm:ss.fff"), Stamp, Kind, Speed);
             }
 
             public long Headway { get; set; } = 0;
@@ -88,7 +88,7 @@ namespace CheckPATLogs1
             {
                 String[] tokens = line.Split('\t');
                 // Any Parse failure or short line throws and ends the whole click.
-                Cam cam = new Cam() { Lane = Int32.Parse(tokens[0]) - 2930, Plate = tokens[6], Stamp = long.Parse(tokens[8]), Kind = tokens[11], Tag = DateTimeOffset.FromUnixTimeMilliseconds(long.Parse(tokens[8])).ToLocalTime().DateTime };
+                Cam cam = new Cam() { Lane = Int32.Parse(tokens[0]) - 2930, Plate = tokens[6], Stamp = long.Parse(tokens[8]), Kind = tokens[11], Time = DateTimeOffset.FromUnixTimeMilliseconds(long.Parse(tokens[8])).ToLocalTime().DateTime };
                 cams.Add(cam);
             }
 
@@ -107,7 +107,7 @@ namespace CheckPATLogs1
                 if (tokens[1] != "0")
                 {
                     // Lane must land in 0 to 3, or the hourly count array below throws.
-                    Loop loop = new Loop() { Lane = Int32.Parse(tokens[3]) - 2930, Stamp = long.Parse(tokens[5]), Kind = LoopClassToString(Int32.Parse(tokens[6])), Tag = DateTimeOffset.FromUnixTimeMilliseconds(long.Parse(tokens[5])).ToLocalTime().DateTime, Speed = Int32.Parse(tokens[7]) };
+                    Loop loop = new Loop() { Lane = Int32.Parse(tokens[3]) - 2930, Stamp = long.Parse(tokens[5]), Kind = LoopClassToString(Int32.Parse(tokens[6])), Time = DateTimeOffset.FromUnixTimeMilliseconds(long.Parse(tokens[5])).ToLocalTime().DateTime, Speed = Int32.Parse(tokens[7]) };
                     loops.Add(loop);
                 }
 
@@ -121,8 +121,8 @@ namespace CheckPATLogs1
 
             loops.ForEach((l) =>
             {
-                loopCounts[l.Lane, l.Tag.Hour]++;
-                if (l.Lane == 0) System.Diagnostics.Debug.WriteLine(String.Format("{0}", l.Tag));
+                loopCounts[l.Lane, l.Time.Hour]++;
+                if (l.Lane == 0) System.Diagnostics.Debug.WriteLine(String.Format("{0}", l.Time));
             });
 
             for (int i = 0; i < 24; i++)
@@ -185,8 +185,8 @@ namespace CheckPATLogs1
             System.Diagnostics.Debug.WriteLine(String.Format("TEST LANE {0}HOUR {1}", lane, hour));
 
 
-            List<Cam> cc = cams.FindAll(c => c.Lane == lane && c.Tag.Hour == hour);
-            List<Loop> ll = loops.FindAll(c => c.Lane == lane && c.Tag.Hour == hour);
+            List<Cam> cc = cams.FindAll(c => c.Lane == lane && c.Time.Hour == hour);
+            List<Loop> ll = loops.FindAll(c => c.Lane == lane && c.Time.Hour == hour);
             // Average throws on an empty list, hence the guard.
             double ave = ll.Count > 0 ? ll.Average(c => c.Speed) : 0;
             System.Diagnostics.Debug.WriteLine(String.Format("Cams: {0}\tLoops: {1}\t{2}", cc.Count, ll.Count, ave));
@@ -194,10 +194,10 @@ namespace CheckPATLogs1
 
             for (int i = 0; i < 24; i++)
             {
-                List<Cam> c1 = cams.FindAll(c => c.Lane == 1 && c.Tag.Hour == i);
-                List<Loop> l1 = loops.FindAll(c => c.Lane == 1 && c.Tag.Hour == i);
-                List<Cam> c3 = cams.FindAll(c => c.Lane == 3 && c.Tag.Hour == i);
-                List<Loop> l3 = loops.FindAll(c => c.Lane == 3 && c.Tag.Hour == i);
+                List<Cam> c1 = cams.FindAll(c => c.Lane == 1 && c.Time.Hour == i);
+                List<Loop> l1 = loops.FindAll(c => c.Lane == 1 && c.Time.Hour == i);
+                List<Cam> c3 = cams.FindAll(c => c.Lane == 3 && c.Time.Hour == i);
+                List<Loop> l3 = loops.FindAll(c => c.Lane == 3 && c.Time.Hour == i);
 
                 // An hour is skipped when either lane has no loop records, even if cameras saw
                 // vehicles in it.
